@@ -84,8 +84,8 @@ namespace PurgeModifier
         /// <returns></returns>
         public static AAOBridge StartAcquisitionSession()
         {
-            // Only the first call creates the COM object and logs on. Later calls return the
-            // existing instance without checking the hardware profile again.
+            // Only a call with no live instance creates the COM object and logs on. Later calls
+            // return the existing instance without checking the hardware profile again.
             if (singleInstanceOfAAOBridge == null)
             {
                 try
@@ -102,15 +102,18 @@ namespace PurgeModifier
                     if (!HardwareProfileAvailable())
                     {
                         // At this point the session has already been logged off. The caller gets
-                        // null and must not use the bridge.
+                        // null, and the instance is dropped so the next call logs on again.
+                        singleInstanceOfAAOBridge = null;
                         return null;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
                     // Any failure while creating, subscribing or logging on is reported as this
-                    // one generic message. The inner exception is dropped.
-                    throw new Exception( "FailedToConnectToAnalyst");
+                    // one generic message, with the cause as its inner exception. The half-built
+                    // instance is dropped so the next call starts again.
+                    singleInstanceOfAAOBridge = null;
+                    throw new Exception( "FailedToConnectToAnalyst", ex);
                 }
             }
 
@@ -431,6 +434,7 @@ namespace PurgeModifier
                 {
                     acq.Ready(aaoHandle);
 
+                    int readyWaitCount = 0;
                     do
                     {
                         // The queues are filled only by COM event handlers, and those run during
@@ -460,7 +464,15 @@ namespace PurgeModifier
                             }
                         }
                     }
-                    while (done == false);
+                    while (done == false && ++readyWaitCount < 75);
+
+                    // A queue that does not report ready within about 15 seconds (75 × 200 ms) is
+                    // a failed start too.
+                    if (done == false)
+                    {
+                        StartOneSampleError(false);
+                        return;
+                    }
                 }
 
                 acq.StartSample(aaoHandle);
@@ -559,6 +571,7 @@ namespace PurgeModifier
             }
             catch (Exception ex)
             {
+                queueServerStatusTimer.Start();
                 throw ex;
             }
         }

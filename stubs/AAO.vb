@@ -188,6 +188,10 @@ Namespace Interop.AAO
 
         Public Sub Ready(handle As String) Implements IAAO_Acquire.Ready
             stopped = False
+            ' with no acquisition server nothing answers
+            If Setting("QueueStatus") = "QS_NO_ACQSERVER" Then
+                Return
+            End If
             Dim state = If(waitingSamples.Count > 0, SampleStatusServer.QSERVER_STATUS.QS_READY, SampleStatusServer.QSERVER_STATUS.QS_WAITING)
             Console.WriteLine("ready: {0}", state)
             pendingEvents.Enqueue(Sub() RaiseEvent QueueStatusEventMsg(New QServerState With {.State = state}))

@@ -80,8 +80,9 @@ namespace PurgeModifier.Tests
                 }
             });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
-            thread.Join();
+            Assert.True(thread.Join(TimeSpan.FromMinutes(1)), "the program hung");
             if (failure != null)
             {
                 ExceptionDispatchInfo.Capture(failure).Throw();
@@ -157,11 +158,19 @@ namespace PurgeModifier.Tests
                 Assert.Null(AAOBridge.StartAcquisitionSession());
                 Assert.Contains("logon: user '', arguments ''", output.ToString());
                 Assert.EndsWith("logoff", output.ToString().Trim());
-                AAOBridge.StopAcquisitionSession();
+                // the logged-off bridge is not handed out again
+                Assert.Null(AAOBridge.StartAcquisitionSession());
 
                 Environment.SetEnvironmentVariable("AAO_INSTRUMENT", Path.Combine(this.instrumentFolder, "missing.txt"));
                 Exception ex = Assert.Throws<Exception>(() => AAOBridge.StartAcquisitionSession());
                 Assert.Equal("FailedToConnectToAnalyst", ex.Message);
+                Assert.IsType<FileNotFoundException>(ex.InnerException);
+
+                // nor is the half-built one: the next start logs on
+                this.WriteInstrument();
+                output = CaptureOutput();
+                Assert.NotNull(AAOBridge.StartAcquisitionSession());
+                Assert.StartsWith("logon", output.ToString());
                 AAOBridge.StopAcquisitionSession();
             });
         }
@@ -237,7 +246,7 @@ namespace PurgeModifier.Tests
         }
 
         [Fact]
-        public void PurgeWithoutMethodFileEndsInErrorWithMessage()
+        public void PurgeWithoutMethodFileOrReadyQueueEndsInErrorWithMessage()
         {
             File.Delete(this.MethodFile("Project1"));
             bool messageShown = false;
@@ -256,10 +265,20 @@ namespace PurgeModifier.Tests
                 };
                 closeTimer.Start();
                 PurgeButton(form).PerformClick();
-                closeTimer.Dispose();
 
                 Assert.Equal("Error", form.StatusLabelText);
                 Assert.Equal("Purge", form.PurgeButtonText);
+                Assert.True(form.PurgeButtonEnabled);
+                Assert.True(messageShown);
+
+                // with no acquisition server the queue never reports ready
+                this.WriteInstrument(queueStatus: "QS_NO_ACQSERVER");
+                PumpUntil(() => false, 0.5);
+                messageShown = false;
+                PurgeButton(form).PerformClick();
+                closeTimer.Dispose();
+
+                Assert.Equal("Error", form.StatusLabelText);
                 Assert.True(form.PurgeButtonEnabled);
             });
 
