@@ -272,7 +272,6 @@ namespace PurgeModifier
         {
             // A zero-length array means no profile is active. Null means no event has arrived yet.
             hwProfile = (string[])hwp;
-            int len = hwProfile.Length;
         }
 
         private void AAOEventProjectChange(object project)
@@ -415,8 +414,6 @@ namespace PurgeModifier
             {
                 IAAO_Acquire acq;
                 acq = (IAAO_Acquire)this.aao;
-                IAAO_Queue queue;
-                queue = (IAAO_Queue)this.aao;
 
                 // Polling is paused during the purge, so PollQueueServerStatus cannot overwrite
                 // the status label or read queue status at the same time. Every exit path below
@@ -443,7 +440,7 @@ namespace PurgeModifier
 
                         if (qServerStateQueue.Count > 0)
                         {
-                            Interop.SampleStatusServer.QSERVER_STATUS status = (Interop.SampleStatusServer.QSERVER_STATUS)qServerStateQueue.Dequeue();
+                            Interop.SampleStatusServer.QSERVER_STATUS status = qServerStateQueue.Dequeue();
                             if (status == Interop.SampleStatusServer.QSERVER_STATUS.QS_READY)
                             {
                                 done = true;
@@ -458,7 +455,7 @@ namespace PurgeModifier
 
                             // A ready-to-tune sample status also ends the wait, even when the
                             // queue event was not ready.
-                            if ((int)sampleStatus == (int)SAMPLE_STATUS.SAMPLE_READY_TO_TUNE)
+                            if (sampleStatus == SAMPLE_STATUS.SAMPLE_READY_TO_TUNE)
                             {
                                 done = true;
                             }
@@ -490,7 +487,7 @@ namespace PurgeModifier
                     Sleep(10, 20);
                     if (sampleStatusQueue.Count > 0)
                     {
-                        SAMPLE_STATUS status = (SAMPLE_STATUS)sampleStatusQueue.Dequeue();
+                        SAMPLE_STATUS status = sampleStatusQueue.Dequeue();
                         if (status == SAMPLE_STATUS.SAMPLE_ACQUIRING)
                         {
                             done = true;
@@ -537,7 +534,7 @@ namespace PurgeModifier
                     Sleep(10, 20);
                     if (sampleStatusQueue.Count > 0)
                     {
-                        SAMPLE_STATUS status = (SAMPLE_STATUS)sampleStatusQueue.Dequeue();
+                        SAMPLE_STATUS status = sampleStatusQueue.Dequeue();
                         if (status == SAMPLE_STATUS.SAMPLE_COMPLETE)
                         {
                             // On completion the bar is forced to its maximum, whatever the
@@ -756,8 +753,6 @@ namespace PurgeModifier
 
         public string GetHardwareProfile()
         {
-            IAAO_Startup aao;
-            aao = (IAAO_Startup)this.aao;
             string[] hwProfile = (String[])aao.GetHardwareProfile(aaoHandle);
             // An empty profile array is turned into a fixed text. PollHardwareProfile matches on
             // exactly this string.
