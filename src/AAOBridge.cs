@@ -584,7 +584,7 @@ namespace PurgeModifier
                 }
                 purgeForm.StatusLabelText = Helper.PurgeStatus(PURGE_STATUS.Error);
                 // The dialog is modal, so polling restarts only after the user closes it.
-                MessageBox.Show(Helper.messageBoxString1, "Purge Modifier");
+                MessageBox.Show(Helper.purgeFailedMessage, "Purge Modifier");
                 queueServerStatusTimer.Start();
                 purgeForm.PurgeButtonEnabled = true;
                 purgeForm.PurgeButtonText = "Purge";

@@ -6,7 +6,7 @@ namespace PurgeModifier
     /// </summary>
     public static class Helper
     {
-        public const string messageBoxString1 = "The purge sample failed. Check the purge method and the instrument, then try again.";
+        public const string purgeFailedMessage = "The purge sample failed. Check the purge method and the instrument, then try again.";
 
         //The purge method file, found in the current project's Acquisition Methods folder
         public const string purgeMethodName = "Purge.dam";
